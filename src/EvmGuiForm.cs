@@ -709,9 +709,9 @@ namespace EvmGui
                     // Drops bytes queued before opening, so parsing starts from fresh data.
                     SerialPort.DiscardInBuffer();
                 }
-                catch (System.IO.IOException ex)
+                catch (Exception ex)
                 {
-                    // Only I/O errors are caught and shown here. The flag stays false so the next
+                    // Any open error is caught and shown here. The flag stays false so the next
                     // click tries to open again.
                     exceptionMsg = ex.Message;
                 }
@@ -752,6 +752,7 @@ namespace EvmGui
 
             ComportCongfigDialog m_dlg = new ComportCongfigDialog();
             m_dlg.ShowDialog();
+            m_dlg.Dispose();
         }
 
         /// <summary>
@@ -762,7 +763,7 @@ namespace EvmGui
         {
             // Reads everything queued at this moment; later bytes raise another event.
             int count = SerialPort.BytesToRead;
-            SerialPort.Read(SerialPortIncomingData, 0, count);
+            count = SerialPort.Read(SerialPortIncomingData, 0, count);
             HandlePacketAvailable(count);
 
         }
