@@ -311,7 +311,7 @@ namespace EvmGui
             this.MaximizeBox = false;
             this.Name = "EvmGuiForm";
             this.Text = "TSC2013EVM GUI (v1.0)";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.EvmTestForm_FormClosed);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.EvmGuiForm_FormClosed);
             this.Load += new System.EventHandler(this.EvmGuiForm_Load);
             this.StatusStrip.ResumeLayout(false);
             this.StatusStrip.PerformLayout();
@@ -352,7 +352,7 @@ namespace EvmGui
         /// <summary>
         /// Close errors are ignored because the form is already closing.
         /// </summary>
-        private void EvmTestForm_FormClosed(object sender, FormClosedEventArgs e)
+        private void EvmGuiForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             if (SerialPort.IsOpen)
             {
@@ -387,7 +387,7 @@ namespace EvmGui
                     // frame is dropped and a new one starts.
                     if (m_ControlDetected == false && incomingdata == FRAME_HEAD_BYTE)
                     {
-                        /* Reset _InBuffer, Frame head detected*/
+                        /* Reset m_BufferDataIn, Frame head detected*/
                         m_BufferDataIn.Remove(0, m_BufferDataIn.Length);
                         m_FrameHeadDetected = true;
                     }
@@ -750,9 +750,9 @@ namespace EvmGui
         private void ButtonSerialSettings_Click(object sender, EventArgs e)
         {
 
-            ComportCongfigDialog m_dlg = new ComportCongfigDialog();
-            m_dlg.ShowDialog();
-            m_dlg.Dispose();
+            ComportCongfigDialog dlg = new ComportCongfigDialog();
+            dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         /// <summary>
